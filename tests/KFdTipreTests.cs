@@ -11,6 +11,7 @@ namespace KFdTipreBD.Tests
 	/// <summary>Calls KFdTipre as a COM client does, against the stand-in server on a free port.</summary>
 	public class KFdTipreTests : IDisposable
 	{
+		private const string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 		private readonly int port;
 		private ServiceHost host;
 		private readonly KFdTipre server = new KFdTipre();
@@ -41,6 +42,12 @@ namespace KFdTipreBD.Tests
 			object dataOut;
 			string error;
 			Assert.Equal(0, Login("ana", out dataOut, out error));
+		}
+
+		private void RestartServer()
+		{
+			host.Abort();
+			host = KFdTipreServer.Program.Start(port);
 		}
 
 		[Fact]
@@ -159,6 +166,65 @@ namespace KFdTipreBD.Tests
 			Assert.Equal(1, errorCount);
 			server.AS_Execute("Cargos", "exec cierre", ref parameters, ref ownerData);
 			Assert.Equal("Ejecutado: exec cierre", ownerData);
+		}
+
+		[Fact]
+		public void RetriedCallsReconnectAndLogInAgain()
+		{
+			Login();
+			object dataOut, ownerData = null, parameters = DBNull.Value;
+			string error;
+			int count;
+			RestartServer();
+			Assert.Equal(0, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+			Assert.Equal(new object[] { "select 1", "ana", null }, (object[])dataOut);
+			RestartServer();
+			Assert.Equal("Cargos: q ['']", server.AS_GetRecords("Cargos", -1, out count, 0, "q", ref parameters, ref ownerData));
+			RestartServer();
+			Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("Cargos", "delta", 0, out count, ref ownerData));
+		}
+
+		[Fact]
+		public void ARefusedReplayRaisesTheLoginError()
+		{
+			object dataOut;
+			string error;
+			Assert.Equal(1, Login("", out dataOut, out error));
+			RestartServer();
+			COMException e = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+			Assert.Equal("Usuario vacio", e.Message);
+		}
+
+		[Fact]
+		public void AS_ExecuteIsNotRetried()
+		{
+			Login();
+			object ownerData = null, parameters = null;
+			RestartServer();
+			COMException e = Assert.Throws<COMException>(() => server.AS_Execute("Cargos", "exec", ref parameters, ref ownerData));
+			Assert.Equal("System.TimeoutException" + InactivityMessage, e.Message);
+			Assert.Null(ownerData);
+		}
+
+		[Fact]
+		public void AS_DataRequestRaisesTheInactivityMessageOnATimeout()
+		{
+			Login();
+			RestartServer();
+			COMException e = Assert.Throws<COMException>(() => server.AS_DataRequest("Cargos", DBNull.Value));
+			Assert.Equal("System.TimeoutException" + InactivityMessage, e.Message);
+		}
+
+		[Fact]
+		public void ProgramLoginReturnsZeroWhenTheConnectionFails()
+		{
+			Login();
+			RestartServer();
+			object dataOut;
+			string error;
+			Assert.Equal(0, Login("ana", out dataOut, out error));
+			Assert.Equal(0, dataOut);
+			Assert.NotEmpty(error);
 		}
 	}
 }
