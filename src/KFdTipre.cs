@@ -18,8 +18,8 @@ namespace KFdTipreBD
 	{
 
 		/// <summary>
-		/// This is replaced as a whole by Set_Appserver, including during a reconnect, so a call
-		/// that is already in flight keeps using the old channel.
+		/// This is replaced as a whole by Set_Appserver, including during a reconnect, and the old
+		/// channel is then closed, or aborted when it is faulted.
 		/// </summary>
 		IKFdTipreWCF com;
 		/// <summary>
@@ -560,12 +560,15 @@ namespace KFdTipreBD
 
 		#region 
 		/// <summary>
-		/// Stores the two values so InicializaServer can rebuild the same channel later.
+		/// Stores the two values so InicializaServer can rebuild the same channel later. The previous
+		/// channel is released once the new one is built.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB) {
 			this.g_valueA = valueA;
 			this.g_valueB = valueB;
-			this.com = new ServiceWrapper<IKFdTipreWCF>(valueA, valueB).Channel;
+			IKFdTipreWCF channel = new ServiceWrapper<IKFdTipreWCF>(valueA, valueB).Channel;
+			Dispose();
+			this.com = channel;
 		}
 
 		private void OnChannelFaulted(object sender, EventArgs e)

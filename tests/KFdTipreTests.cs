@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KFdTipreBD;
@@ -42,6 +43,11 @@ namespace KFdTipreBD.Tests
 			object dataOut;
 			string error;
 			Assert.Equal(0, Login("ana", out dataOut, out error));
+		}
+
+		private ICommunicationObject Channel()
+		{
+			return (ICommunicationObject)typeof(KFdTipre).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
 		}
 
 		private void RestartServer()
@@ -175,8 +181,10 @@ namespace KFdTipreBD.Tests
 			object dataOut, ownerData = null, parameters = DBNull.Value;
 			string error;
 			int count;
+			ICommunicationObject dropped = Channel();
 			RestartServer();
 			Assert.Equal(0, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+			Assert.Equal(CommunicationState.Closed, dropped.State);
 			Assert.Equal(new object[] { "select 1", "ana", null }, (object[])dataOut);
 			RestartServer();
 			Assert.Equal("Cargos: q ['']", server.AS_GetRecords("Cargos", -1, out count, 0, "q", ref parameters, ref ownerData));
