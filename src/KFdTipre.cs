@@ -34,8 +34,8 @@ namespace KFdTipreBD
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_host;
+		private string g_port;
 
 		public KFdTipre(){
 		}
@@ -47,7 +47,7 @@ namespace KFdTipreBD
 		/// </summary>
 		private void InicializaServer()
 		{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_host, g_port);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1){
 				throw new System.Runtime.InteropServices.COMException(g_Txterror);
 			}
@@ -560,12 +560,12 @@ namespace KFdTipreBD
 
 		#region 
 		/// <summary>
-		/// Stores the two values so InicializaServer can rebuild the same channel later. The previous
-		/// channel is released once the new one is built.
+		/// Stores the host (valueA) and port (valueB) so InicializaServer can rebuild the same channel
+		/// later. The previous channel is released once the new one is built.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB) {
-			this.g_valueA = valueA;
-			this.g_valueB = valueB;
+			this.g_host = valueA;
+			this.g_port = valueB;
 			IKFdTipreWCF channel = new ServiceWrapper<IKFdTipreWCF>(valueA, valueB).Channel;
 			Dispose();
 			this.com = channel;
