@@ -136,11 +136,11 @@ namespace KFdTipreBD
 
 			try
 			{
-				object AS_GetRecords = com.AS_GetRecords( ProviderName,  Count, out RecsOut,  Options,  CommandText,  ref  P,  ref  OwnerData);
+				object records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P, ref OwnerData);
 				// The caller's Params is cleared after the call; any parameter values the service
 				// returns in P are not passed back.
 				Params = "";
-				return AS_GetRecords;
+				return records;
 			}
 			catch (FaultException ex)
 			{
@@ -149,16 +149,16 @@ namespace KFdTipreBD
 			catch (CommunicationException ex)
 			{
 				InicializaServer();
-				object AS_GetRecords = com.AS_GetRecords( ProviderName,  Count, out RecsOut,  Options,  CommandText,  ref  P,  ref  OwnerData);
+				object records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P, ref OwnerData);
 				Params = "";
-				return AS_GetRecords;
+				return records;
 			}
 			catch (TimeoutException ex)
 			{
 				InicializaServer();
-				object AS_GetRecords = com.AS_GetRecords( ProviderName,  Count, out RecsOut,  Options,  CommandText,  ref  P,  ref  OwnerData);
+				object records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P, ref OwnerData);
 				Params = "";
-				return AS_GetRecords;
+				return records;
 			}
 			catch (Exception ex)
 			{
