@@ -387,9 +387,7 @@ namespace KFdTipreBD
 		{
 			try
 			{
-				System.DateTime r = com.BuscarFechaServidor();
-				return r;
-
+				return com.BuscarFechaServidor();
 			}
 			catch (FaultException ex)
 			{
@@ -469,9 +467,7 @@ namespace KFdTipreBD
 			{
 				object[] P = (Object[])pDataIN;
 
-				int v = com.GenerarRMT(P);
-
-				return v;
+				return com.GenerarRMT(P);
 			}
 			catch (FaultException ex)
 			{
