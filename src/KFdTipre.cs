@@ -553,8 +553,6 @@ namespace KFdTipreBD
 			}
 		}
 
-
-		#region 
 		/// <summary>
 		/// Stores the host (valueA) and port (valueB) so InicializaServer can rebuild the same channel
 		/// later. The previous channel is released once the new one is built.
@@ -587,10 +585,5 @@ namespace KFdTipreBD
 				}
 			}
 		}
-		#endregion
-
-
-
-
 	}
 }
