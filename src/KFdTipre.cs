@@ -312,10 +312,10 @@ namespace KFdTipreBD
 				// The input is stored before the call so that a later reconnect can replay it,
 				// even if this login fails.
 				g_data_in = p_data_in;
-				Object[] wco = (Object[])p_data_in;
-				object[] wcoout;
-				int v = com.ProgramLogin(wco, out wcoout, out p_txtError);
-				p_data_out = wcoout;
+				Object[] dataIn = (Object[])p_data_in;
+				object[] dataOut;
+				int v = com.ProgramLogin(dataIn, out dataOut, out p_txtError);
+				p_data_out = dataOut;
 				return v;
 			}
 			catch (FaultException ex)
@@ -358,9 +358,9 @@ namespace KFdTipreBD
 
 			try
 			{
-				object[] wcoout;
-				int v = com.Generic(P, out wcoout);
-				pDataOUT = wcoout;
+				object[] dataOut;
+				int v = com.Generic(P, out dataOut);
+				pDataOUT = dataOut;
 				return v;
 			}
 			catch (FaultException ex)
@@ -439,9 +439,9 @@ namespace KFdTipreBD
 			{
 				object[] P = (Object[])pArrPrograma;
 
-				object[] wcoout;
-				com.BuscarPathProgramaArreglo(P, pStParams, pStTipUsua, pStCodUsua, out wcoout);
-				pDataOUT = wcoout;
+				object[] dataOut;
+				com.BuscarPathProgramaArreglo(P, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+				pDataOUT = dataOut;
 			}
 			catch (FaultException ex)
 			{
@@ -518,9 +518,9 @@ namespace KFdTipreBD
 			try
 			{
 				object[] P = (Object[])pDataIN;
-				object[] wcoout;
-				int v = com.EjecutarSQL(P, out wcoout, out pStError);
-				pDataOUT = wcoout;
+				object[] dataOut;
+				int v = com.EjecutarSQL(P, out dataOut, out pStError);
+				pDataOUT = dataOut;
 				return v;
 			}
 			catch (FaultException ex)
@@ -533,18 +533,18 @@ namespace KFdTipreBD
 				// therefore fails the same way on the retry.
 				InicializaServer();
 				object[] P = (Object[])pDataIN;
-				object[] wcoout;
-				int v = com.EjecutarSQL(P, out wcoout, out pStError);
-				pDataOUT = wcoout;
+				object[] dataOut;
+				int v = com.EjecutarSQL(P, out dataOut, out pStError);
+				pDataOUT = dataOut;
 				return v;
 			}
 			catch (TimeoutException ex)
 			{
 				InicializaServer();
 				object[] P = (Object[])pDataIN;
-				object[] wcoout;
-				int v = com.EjecutarSQL(P, out wcoout, out pStError);
-				pDataOUT = wcoout;
+				object[] dataOut;
+				int v = com.EjecutarSQL(P, out dataOut, out pStError);
+				pDataOUT = dataOut;
 				return v;
 			}
 			catch (Exception ex)
